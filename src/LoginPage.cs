@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using FlickrNet;
+using Size = System.Drawing.Size;
 
 class LoginPage : Page
 {

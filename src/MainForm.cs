@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
 using FlickrNet;
+using Size = System.Drawing.Size;
 
 public class MainForm : Form {
 	private Button buttonCancel;

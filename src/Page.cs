@@ -55,7 +55,7 @@ class Page : Panel
 	{
 		get { return false; }
 		// The base setter ignores the value; only overrides can make Failed true.
-		protected set	{}
+		set	{}
 	}
 
 	protected virtual bool HasSidebar() { return false; }

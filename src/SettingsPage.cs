@@ -29,8 +29,8 @@ internal class SettingsPage : Page
     public SettingsPage()
     {
         _button_mask =
-            (uint)(Button.ButtonCancel |
-            Button.ButtonNext);
+            BUTTON_CANCEL |
+            BUTTON_NEXT;
 
         InitializeComponent();
         ValidateState();

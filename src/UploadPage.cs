@@ -32,8 +32,8 @@ internal class UploadPage : Page
     public UploadPage()
     {
         _button_mask =
-            (uint)(Button.ButtonCancel |
-            Button.ButtonNext);
+            BUTTON_CANCEL |
+            BUTTON_NEXT;
 
         InitializeComponent();
         ValidateState();
