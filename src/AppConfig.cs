@@ -224,6 +224,7 @@ public class AppConfig {
 		L10N.Dict["SETTING_PUBLIC"] = "Public";
 		L10N.Dict["SETTING_FRIENDS_CAN_SEE"] = "Friends can see";
 		L10N.Dict["SETTING_FAMILY_CAN_SEE"] = "Family can see";
+		L10N.Dict["SETTING_RESIZE_INFO"] = "Photos larger than {0} x {1} pixels will be resized before uploading.";
 
 		// Upload Page
 		L10N.Dict["UPLOAD_TITLE"] = "Uploading photos";

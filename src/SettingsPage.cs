@@ -110,7 +110,7 @@ internal class SettingsPage : Page
         radioButtonNoSet.Size = new System.Drawing.Size(60, 18);
         radioButtonNoSet.TabIndex = 1;
         radioButtonNoSet.TabStop = true;
-        radioButtonNoSet.Text = L10N.Get("SETTING_NO_SET");
+        radioButtonNoSet.Text = L10N.Get("SETTING_DONT_ADD_SET");
         radioButtonNoSet.UseVisualStyleBackColor = true;
         radioButtonNoSet.CheckedChanged += new System.EventHandler(radioButtonCreateSet_CheckedChanged);
         radioButtonNoSet.TextAlign = ContentAlignment.TopLeft;
