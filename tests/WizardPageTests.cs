@@ -14,12 +14,14 @@ public class WizardPageTests : TestBase
 		AppConfig conf = SignedIn();
 		conf.upload_album_title = "My Trip";
 		conf.max_size = 800;
+		Assert.True(new LoginPage { AppConfig = conf }.ClickNext());
 		SettingsPage page = new SettingsPage { AppConfig = conf };
 		page.OnEnterPage();
 		Assert.Equal("\"My Trip\"", Find<TextBox>(page, "textBoxTags").Text);
 		Assert.Equal("Photos larger than 800 x 800 pixels will be resized before uploading.", Find<Label>(page, "labelInfo").Text);
 		Assert.True(Find<RadioButton>(page, "radioButtonNoSet").Checked);
 		Assert.Equal("Don't Add to a Set", Find<RadioButton>(page, "radioButtonNoSet").Text);
+		Assert.False(Find<RadioButton>(page, "radioButtonSelectSet").Enabled);
 		Find<RadioButton>(page, "radioButtonCreateSet").Checked = true;
 		Find<TextBox>(page, "textBoxPhotoSets").Text = "New Set";
 		Find<RadioButton>(page, "radioButtonPrivate").Checked = true;

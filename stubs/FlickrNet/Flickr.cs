@@ -101,8 +101,9 @@ namespace FlickrNet
 
 		public Photosets PhotosetsGetList()
 		{
-			return Call(true, (s, u) => new Photosets {
-				PhotosetCollection = s.Sets.FindAll(x => x.Owner == u).ConvertAll(x => new Photoset { PhotosetId = x.Id, Title = x.Title, NumberOfPhotos = x.PhotoIds.Count }).ToArray()
+			return Call(true, (s, u) => {
+				List<StoredSet> sets = s.Sets.FindAll(x => x.Owner == u);
+				return new Photosets { PhotosetCollection = sets.Count == 0 ? null : sets.ConvertAll(x => new Photoset { PhotosetId = x.Id, Title = x.Title, NumberOfPhotos = x.PhotoIds.Count }).ToArray() };
 			});
 		}
 
