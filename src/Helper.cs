@@ -103,12 +103,12 @@ public class Helper {
 
 	public static bool ResizeBitmap(string orig_file, string new_file, Size bounds) {
 		try {
-			Bitmap bitmap = new Bitmap(orig_file);
-			Bitmap new_bitmap = ResizeBitmap(bitmap, bounds);
-			if (new_bitmap == null) return false;
-			// Saved in the source's format, so the file extension stays valid.
-			new_bitmap.Save(new_file, bitmap.RawFormat);
-			new_bitmap = null;
+			using (Bitmap bitmap = new Bitmap(orig_file))
+			using (Bitmap new_bitmap = ResizeBitmap(bitmap, bounds)) {
+				if (new_bitmap == null) return false;
+				// Saved in the source's format, so the file extension stays valid.
+				new_bitmap.Save(new_file, bitmap.RawFormat);
+			}
 		} catch {
 			return false;
 		}
@@ -119,7 +119,9 @@ public class Helper {
 		try {
 			Size orig_size = bitmap.Size;
 			Size new_size = GetShrinkToFitSize(bitmap.Size, bounds);
-			Bitmap new_bitmap = new Bitmap(new_size.Width, new_size.Height, bitmap.PixelFormat);
+			// Graphics cannot draw on an indexed bitmap, so a palette image is drawn into 32 bits.
+			PixelFormat format = (bitmap.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : bitmap.PixelFormat;
+			Bitmap new_bitmap = new Bitmap(new_size.Width, new_size.Height, format);
 			new_bitmap.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
 			Graphics g = Graphics.FromImage(new_bitmap);
 			g.InterpolationMode = InterpolationMode.HighQualityBicubic;

@@ -75,18 +75,20 @@ public class WizardPageTests : TestBase
 		AppConfig conf = SignedIn();
 		string big = WritePhoto("big.jpg", 1600, 1200, ImageFormat.Jpeg);
 		string small = WritePhoto("small.png", 300, 500, ImageFormat.Png);
-		conf.LoadUploadList(WriteFile("list.ini", "Title = Trip\nMaxSize = 1024\n[Big]\nPath = " + big + "\n[Small]\nPath = " + small + "\n"));
+		string palette = WritePhoto("palette.gif", 1600, 1200, ImageFormat.Gif);
+		conf.LoadUploadList(WriteFile("list.ini", "Title = Trip\nMaxSize = 1024\n[Big]\nPath = " + big + "\n[Small]\nPath = " + small + "\n[Palette]\nPath = " + palette + "\n"));
 		Assert.False(Upload(conf).Failed);
 		Assert.Equal(0, conf.return_code);
 
 		Photoset set = conf.flickr.PhotosetsGetList().PhotosetCollection.Single();
-		Assert.Equal(new object[] { "Trip", 2, conf.photoset_id }, new object[] { set.Title, set.NumberOfPhotos, set.PhotosetId });
+		Assert.Equal(new object[] { "Trip", 3, conf.photoset_id }, new object[] { set.Title, set.NumberOfPhotos, set.PhotosetId });
 
 		string[] results = File.ReadAllLines(conf.output_file);
 		Assert.Equal(new[] { "[]", "Title = Trip", "", "[Big]", "Path = " + big, "Size = 0", "Width = 1024", "Height = 768", "ID = " + conf.upload_photos[0].photo_id }, results.Take(9));
 		Assert.Equal(new[] { "[Small]", "Path = " + small, "Size = 0", "Width = 300", "Height = 500", "ID = " + conf.upload_photos[1].photo_id }, results.Skip(13).Take(6));
+		Assert.Equal(new[] { "[Palette]", "Path = " + palette, "Size = 0", "Width = 1024", "Height = 768" }, results.Skip(23).Take(5));
 		string[] links = results.Where(l => l.Contains("URL = ")).Select(l => l.Substring(l.IndexOf("= ") + 2)).ToArray();
-		Assert.Equal(6, links.Length);
+		Assert.Equal(9, links.Length);
 		Assert.All(links, l => Assert.True(File.Exists(new Uri(l).LocalPath) || Directory.Exists(new Uri(l).LocalPath), l));
 	}
 
