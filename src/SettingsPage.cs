@@ -349,7 +349,8 @@ internal class SettingsPage : Page
         }
         else
         {
-            // select existing photo set
+            // select existing photo set; with no set chosen, an earlier choice is dropped
+            app_conf.photoset_id = "";
 
             if (app_conf.photosets != null &&
                 app_conf.photosets.PhotosetCollection != null &&
@@ -382,7 +383,8 @@ internal class SettingsPage : Page
         bool create_new = radioButtonCreateSet.Checked;
 
         bool has_photosets = (app_conf.photosets != null &&
-                app_conf.photosets.PhotosetCollection != null);
+                app_conf.photosets.PhotosetCollection != null &&
+                app_conf.photosets.PhotosetCollection.Length > 0);
 
         comboBoxPhotoSets.Visible = !create_new;
         textBoxPhotoSets.Visible = create_new;

@@ -34,6 +34,10 @@ public class WizardPageTests : TestBase
 		Assert.True(conf.is_friends);
 		Assert.False(conf.is_family);
 		Assert.Equal("\"My Trip\"", conf.upload_tags);
+
+		conf.photosets.PhotosetCollection = new Photoset[0];
+		page.OnEnterPage();
+		Assert.False(Find<RadioButton>(page, "radioButtonSelectSet").Enabled);
 	}
 
 	[Fact]
@@ -51,6 +55,11 @@ public class WizardPageTests : TestBase
 		Assert.Equal("Set 0", conf.upload_album_title);
 		Assert.Equal(conf.photosets.PhotosetCollection[0].PhotosetId, conf.photoset_id);
 		Assert.True(conf.is_public);
+
+		page.OnEnterPage();
+		Find<RadioButton>(page, "radioButtonNoSet").Checked = true;
+		Assert.True(page.ClickNext());
+		Assert.Equal("", conf.photoset_id);
 	}
 
 	/// <summary>
