@@ -23,8 +23,8 @@ internal class UploadPage : Page
 
     bool paused = false;
     /// <summary>
-    /// Starts true and is cleared only after the loop ends without an early return, so cancelling
-    /// or an upload exception leaves Failed set.
+    /// Starts true and is cleared only after the results file is written, so cancelling, an upload
+    /// exception or a results file that cannot be written leaves Failed set.
     /// </summary>
     bool upload_failed = true;
     bool in_progress = false;
@@ -183,7 +183,7 @@ internal class UploadPage : Page
     {
 
         in_progress = true;
-        this.NotifyUpdated();
+        this.Invoke((MethodInvoker)this.NotifyUpdated);
 
         Flickr flickr = this.AppConfig.flickr;
 
@@ -205,15 +205,19 @@ internal class UploadPage : Page
             if (backgroundWorker.CancellationPending)
             {
                 e.Cancel = true;
-                break;
+                return;
             }
 
             // 写进度条
             AppConfig.Photo photo = app_conf.upload_photos[i];
 
-            labelStatus.Text = String.Format(L10N.Get("UPLOAD_STATUS"),
-                i + 1, app_conf.upload_photos.Count);
-            labelName.Text = photo.title;
+            // Controls are changed on the thread that owns them, not on this worker thread.
+            this.Invoke((MethodInvoker)delegate
+            {
+                labelStatus.Text = String.Format(L10N.Get("UPLOAD_STATUS"),
+                    i + 1, app_conf.upload_photos.Count);
+                labelName.Text = photo.title;
+            });
 
             // 显示预览
             Bitmap bitmap = new Bitmap(photo.path);
@@ -231,15 +235,19 @@ internal class UploadPage : Page
 
             Graphics g = Graphics.FromImage(img);
             g.DrawRectangle(pen, 1, 1, shrinkToFitSize.Width - 2, shrinkToFitSize.Height - 2);
+            g.Dispose();
 
-            pictureBoxThumb.Image = img;
-            pictureBoxThumb.Refresh();
+            this.Invoke((MethodInvoker)delegate
+            {
+                pictureBoxThumb.Image = img;
+                pictureBoxThumb.Refresh();
+            });
 
             // upload
 
+            string tempPath = null;
             try
             {
-                string tempPath = null;
                 string uploadPath = photo.path;
 
                 // A temporary shrunk copy is uploaded only when max_size actually shrinks the
@@ -289,8 +297,13 @@ internal class UploadPage : Page
                 // A failed upload ends the whole run at once, so no results file is written and
                 // upload_failed stays true.
                 Console.Error.WriteLine(exc);
+                if (tempPath != null) File.Delete(tempPath);
 
                 return;
+            }
+            finally
+            {
+                bitmap.Dispose();
             }
 
             // add to Album
@@ -382,8 +395,6 @@ internal class UploadPage : Page
             backgroundWorker.ReportProgress(i + 1);
         }
 
-        upload_failed = false;
-
         // save results
 
         StreamWriter sw = new StreamWriter(
@@ -412,6 +423,7 @@ internal class UploadPage : Page
         }
 
         sw.Close();
+        upload_failed = false;
         Thread.Sleep(500);
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using FlickrNet;
 using Xunit;
@@ -63,17 +64,26 @@ public class WizardPageTests : TestBase
 	}
 
 	/// <summary>
-	/// Links the upload and finish pages as MainForm does and runs the upload to its end.
+	/// Links the upload and finish pages as MainForm does and runs the upload to its end, cancelled
+	/// before the first photo if asked; the page's controls must change on this thread only.
 	/// </summary>
-	FinishPage Upload(AppConfig conf)
+	FinishPage Upload(AppConfig conf, bool cancel = false)
 	{
 		conf.output_file = Path.Combine(Dir, "result.ini");
 		FinishPage finish = new FinishPage { AppConfig = conf };
 		UploadPage upload = new UploadPage { AppConfig = conf, NextPage = finish };
+		upload.CreateControl();
+		int thread = Thread.CurrentThread.ManagedThreadId;
+		bool other_thread = false;
+		Find<Label>(upload, "labelName").TextChanged += delegate { other_thread |= Thread.CurrentThread.ManagedThreadId != thread; };
 		bool done = false;
 		upload.Updated += (sender, action) => { if (action == Page.Action.GoNext) done = true; };
+		upload.Pause();
 		upload.OnEnterPage();
+		if (cancel) upload.ClickCancel();
+		upload.Resume();
 		Pump(() => done);
+		Assert.False(other_thread);
 		Assert.Equal(finish.Failed, upload.Failed);
 		return finish;
 	}
@@ -102,7 +112,7 @@ public class WizardPageTests : TestBase
 	}
 
 	[Fact]
-	public void UnreadablePhotoOrRefusedUploadFailsWithoutResults()
+	public void UnreadablePhotoRefusedOrCancelledUploadFailsWithoutResults()
 	{
 		AppConfig conf = SignedIn();
 		conf.LoadUploadList(WriteFile("gone.ini", "[Gone]\nPath = " + Path.Combine(Dir, "gone.jpg") + "\n"));
@@ -115,6 +125,12 @@ public class WizardPageTests : TestBase
 		conf.flickr.AuthToken = "";
 		Assert.True(Upload(conf).Failed);
 		Assert.False(File.Exists(conf.output_file));
+
+		conf = SignedIn();
+		conf.LoadUploadList(WriteFile("list.ini", "[One]\nPath = " + Path.Combine(Dir, "one.png") + "\n"));
+		Assert.True(Upload(conf, true).Failed);
+		Assert.False(File.Exists(conf.output_file));
+		Assert.Equal(1, conf.return_code);
 	}
 
 	[Fact]
