@@ -84,9 +84,10 @@ public class AppConfig {
 	public void ReadAuthRegistry() {
 		// CreateSubKey makes sure the key exists, so OpenSubKey below does not return null on a
 		// first run.
-		Registry.CurrentUser.CreateSubKey(REG_ROOT);
+		Registry.CurrentUser.CreateSubKey(REG_ROOT).Close();
 		RegistryKey reg_root = Registry.CurrentUser.OpenSubKey(REG_ROOT);
 		string reg_credentials = reg_root.GetValue("Auth") as string;
+		reg_root.Close();
 		if (reg_credentials == null) return;
 		// The value holds the encrypted username and token separated by whitespace; both must be
 		// present and non-empty to be used.
@@ -103,7 +104,7 @@ public class AppConfig {
 	}
 
 	public bool WriteAuthRegistry() {
-		Registry.CurrentUser.CreateSubKey(REG_ROOT);
+		Registry.CurrentUser.CreateSubKey(REG_ROOT).Close();
 		RegistryKey reg_root = Registry.CurrentUser.OpenSubKey(REG_ROOT, true);
 		if (reg_root == null) return false;
 		try {
@@ -113,6 +114,8 @@ public class AppConfig {
 		} catch (Exception e) {
 			Console.Error.WriteLine(e);
 			return false;
+		} finally {
+			reg_root.Close();
 		}
 		return true;
 	}
@@ -120,10 +123,11 @@ public class AppConfig {
 	public void RemoveAuthRegistry() {
 		// If the key is missing, reg_root is null and the resulting exception is swallowed like a
 		// missing value.
-		RegistryKey reg_root = Registry.CurrentUser.OpenSubKey(REG_ROOT, true);
-		try {
-			reg_root.DeleteValue("Auth");
-		} catch { }
+		using (RegistryKey reg_root = Registry.CurrentUser.OpenSubKey(REG_ROOT, true)) {
+			try {
+				reg_root.DeleteValue("Auth");
+			} catch { }
+		}
 	}
 
 	/// <summary>
@@ -133,8 +137,9 @@ public class AppConfig {
 	/// still added.
 	/// </summary>
 	public bool LoadUploadList(string conf_file) {
+		StreamReader reader = null;
 		try {
-			StreamReader reader = new StreamReader(conf_file, System.Text.Encoding.UTF8);
+			reader = new StreamReader(conf_file, System.Text.Encoding.UTF8);
 			string line;
 			Photo photo = new Photo();
 			Regex patSection = new Regex(@"^\[([^\]]*)\]\s*$");
@@ -183,6 +188,7 @@ public class AppConfig {
 			if (photo.title != "") upload_photos.Add(photo);
 			reader.Close();
 		} catch (Exception e) {
+			if (reader != null) reader.Close();
 			Console.Error.WriteLine(e);
 			return false;
 		}

@@ -109,6 +109,8 @@ public class AuthDialog : Form {
 		} else {
 			Cursor.Current = Cursors.WaitCursor;
 			string url = app_conf.GetAuthUrl();
+			// No frob could be had: Authorize stays, to be tried again or cancelled.
+			if (url == "") return;
 			string text = "[InternetShortcut]\r\nURL=" + url;
 			string path = Path.GetTempPath() + Path.GetRandomFileName() + ".url";
 			Helper.WriteTextFile(path, text);

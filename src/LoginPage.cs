@@ -170,6 +170,7 @@ class LoginPage : Page
 		{
 			AuthDialog auth = new AuthDialog();
 			ret = auth.ShowDialog();
+			auth.Dispose();
 		}
 		while (ret == DialogResult.Retry);
 		
