@@ -32,7 +32,7 @@ class FinishPage : Page
 		Controls.Add(labelAlbum);
 
 		int top = 60;
-		int left = HasSidebar() ? 160 : 0;
+		int left = HasSidebar() ? SIDEBAR_IMAGE_WIDTH : 0;
 
 		labelStatus.Location = new Point(left+8, top);
 		labelStatus.Name = "labelStatus";

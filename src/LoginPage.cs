@@ -45,7 +45,7 @@ class LoginPage : Page
 		Controls.Add(buttonSwitch);
 
 		int top = 60;
-		int left = HasSidebar() ? 160 : 0;
+		int left = HasSidebar() ? SIDEBAR_IMAGE_WIDTH : 0;
 
 		labelInfo.Location = new Point(left+8, top);
 		labelInfo.Name = "labelInfo";

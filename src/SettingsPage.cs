@@ -313,7 +313,7 @@ internal class SettingsPage : Page
 
         // With three or more existing albums, creating a new one is disabled and selecting an
         // existing album becomes the default.
-        if (photoSets.PhotosetCollection.Length >= 3)
+        if (photoSets.PhotosetCollection.Length >= AppConfig.MAX_PHOTOSETS)
         {
             textBoxPhotoSets.Enabled = false;
             radioButtonCreateSet.Enabled = false;

@@ -231,7 +231,7 @@ internal class UploadPage : Page
                    new Size(this.AppConfig.max_size, this.AppConfig.max_size));
             }
             
-            Image img = bitmap.GetThumbnailImage(shrinkToFitSize.Width, shrinkToFitSize.Height, null, (IntPtr)0);
+            Image img = bitmap.GetThumbnailImage(shrinkToFitSize.Width, shrinkToFitSize.Height, null, IntPtr.Zero);
 
             Graphics g = Graphics.FromImage(img);
             g.DrawRectangle(pen, 1, 1, shrinkToFitSize.Width - 2, shrinkToFitSize.Height - 2);
