@@ -54,8 +54,7 @@ public class Helper {
 		CryptoStream cs = new CryptoStream(ms, alg.CreateEncryptor(), CryptoStreamMode.Write);
 		cs.Write(clear_data, 0, clear_data.Length);
 		cs.Close();
-		byte[] cipher_data = ms.ToArray();
-		return cipher_data;
+		return ms.ToArray();
 	}
 
 	/// <summary>
@@ -79,8 +78,7 @@ public class Helper {
 		CryptoStream cs = new CryptoStream(ms, alg.CreateDecryptor(), CryptoStreamMode.Write);
 		cs.Write(cipher_data, 0, cipher_data.Length);
 		cs.Close();
-		byte[] clear_data = ms.ToArray();
-		return clear_data;
+		return ms.ToArray();
 	}
 
 	public static string Decrypt(string cipher_text, string password) {

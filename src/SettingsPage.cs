@@ -335,7 +335,6 @@ internal class SettingsPage : Page
     }
     public override bool ClickNext()
     {
-        bool no_set = radioButtonNoSet.Checked;
         bool create_new = radioButtonCreateSet.Checked;
         bool is_public = radioButtonPublic.Checked;
 

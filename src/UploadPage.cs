@@ -66,7 +66,6 @@ internal class UploadPage : Page
         this.Controls.Add(labelStatus);
 
         int y = 64;
-        int x = HasSidebar() ? 160 : 0;
 
         pictureBoxThumb.Location = new Point(8, y + 24);
         pictureBoxThumb.Name = "pictureBoxThumb";
@@ -187,7 +186,6 @@ internal class UploadPage : Page
 
         Flickr flickr = this.AppConfig.flickr;
 
-        string tag_album = app_conf.upload_album_title;
         bool first_created = false;
 
         if (app_conf.create_new_photo_set)
@@ -196,7 +194,7 @@ internal class UploadPage : Page
             first_created = true;
         }
 
-        Pen pen = new Pen(Color.FromArgb(64, 64, 64), (float)2);
+        Pen pen = new Pen(Color.FromArgb(64, 64, 64), 2);
 
         for (int i = 0; i < app_conf.upload_photos.Count; i++)
         {
@@ -362,7 +360,7 @@ internal class UploadPage : Page
                 // links in the results file, not stale values.
                 photo.width = photo.height = 0;
                 photo.thumb_url = "";
-                photo.size = (uint)0;
+                photo.size = 0;
 
                 Sizes sizes = flickr.PhotosGetSizes(photo.photo_id);
                 foreach (FlickrNet.Size psize in sizes.SizeCollection)
