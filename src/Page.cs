@@ -75,14 +75,14 @@ class Page : Panel
 	}
 	public delegate void PageEventHandler(object sender, Action action);
 	
-	private PageEventHandler d = null;
+	private PageEventHandler updated_handler = null;
 	public event PageEventHandler Updated
 	{
 		// Handler add and remove lock on the instance so concurrent subscriptions are not lost.
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		add { d += value; }
+		add { updated_handler += value; }
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		remove { d -= value; }
+		remove { updated_handler -= value; }
 	}
 
 	private void InitializeComponent()
@@ -149,7 +149,7 @@ class Page : Panel
 	/// <summary>
 	/// Host pages listen here to refresh buttons or carry out the requested action.
 	/// </summary>
-	protected void NotifyUpdated(Action a) { if (d != null) d(this, a); }
+	protected void NotifyUpdated(Action a) { if (updated_handler != null) updated_handler(this, a); }
 
 	public virtual bool ClickBack() { return true; }
 	public virtual bool ClickNext() { return true; }
